@@ -1,0 +1,27 @@
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace MultiplyChannel
+{
+    public enum ClientState
+    {
+        NoConnected = 0,
+        TryConnecting,
+        Connected,
+        Error
+    }
+
+    public struct ControlOption
+    {
+        public bool bHeadTrack;
+        public int iHeadTrackId;
+        public bool bNavigation;
+        public int iNavigationAxisId;
+        public bool bController;
+        public int iControllerTrackerId;
+        public int iControllerAxisId;
+        public int iControllerTriggerButtonId;
+        public int iControllerMenuButtonId;
+        public int iControllerAcceptButtonId;
+    }
+}

@@ -1,0 +1,146 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace MultiplyChannel.VirtualInput
+{
+    public class DeviceDriverGlobal
+    {
+        [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        private static extern int LoadLibrary([MarshalAs(UnmanagedType.LPStr)] string szLibName);// 动态链接库路径名
+
+        [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        private static extern IntPtr GetProcAddress(int hModule, // 已加载的模块句柄
+                                            [MarshalAs(UnmanagedType.LPStr)] string szFuncName);// 函数名称
+
+        [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        private static extern bool FreeLibrary(int hModule);
+
+        public const string DD_BUTTONINPUTNAME = "button";
+        public const string DD_JOYSTICKINPUTNAME = "stick";
+        public const string DD_6DOFTRACKERINPUTNAME = "6dof_tracker";
+        public const string DD_6DOFTRACKERVELINPUTNAME = "6dof_trackervel";
+        public const string DD_6DOFTRACKERACCINPUTNAME = "6dof_trackeracc";
+
+        public const string DD_MODULE_PATH = "./devicedriver/";
+
+        public static IDeviceDriver s_globalDevice;
+
+        public static IDeviceDriver CreateDriverFromFile(string path)
+        {
+            int hModule = LoadLibrary(path);
+            DeviceModule dm = new DeviceModule();
+            if (hModule != 0)
+            {
+                IntPtr pFunc = IntPtr.Zero;
+                dm.hModule = hModule;
+                pFunc = GetProcAddress(hModule, "dd_init");
+                dm.initFunc = (DeviceModule.InitFunc)Marshal.GetDelegateForFunctionPointer(pFunc, typeof(DeviceModule.InitFunc));
+                pFunc = GetProcAddress(hModule, "dd_release");
+                dm.releaseFunc = (DeviceModule.ReleaseFunc)Marshal.GetDelegateForFunctionPointer(pFunc, typeof(DeviceModule.ReleaseFunc));
+                pFunc = GetProcAddress(hModule, "dd_update");
+                if (pFunc != IntPtr.Zero)
+                    dm.updateFunc = (DeviceModule.UpdateFunc)Marshal.GetDelegateForFunctionPointer(pFunc, typeof(DeviceModule.UpdateFunc));
+                pFunc = GetProcAddress(hModule, "dd_deviceName");
+                dm.deviceNameFunc = (DeviceModule.DeviceNameFunc)Marshal.GetDelegateForFunctionPointer(pFunc, typeof(DeviceModule.DeviceNameFunc));
+                pFunc = GetProcAddress(hModule, "dd_inputSize");
+                dm.inputSizeFunc = (DeviceModule.InputSizeFunc)Marshal.GetDelegateForFunctionPointer(pFunc, typeof(DeviceModule.InputSizeFunc));
+                pFunc = GetProcAddress(hModule, "dd_getInput");
+                dm.getInputFunc = (DeviceModule.GetInputFunc)Marshal.GetDelegateForFunctionPointer(pFunc, typeof(DeviceModule.GetInputFunc));
+                pFunc = GetProcAddress(hModule, "dd_getIndexInput");
+                dm.getIndexInputFunc = (DeviceModule.GetIndexInputFunc)Marshal.GetDelegateForFunctionPointer(pFunc, typeof(DeviceModule.GetIndexInputFunc));
+                pFunc = GetProcAddress(hModule, "dd_getIndexInputName");
+                dm.getIndexInputNameFunc = (DeviceModule.GetIndexInputName)Marshal.GetDelegateForFunctionPointer(pFunc, typeof(DeviceModule.GetIndexInputName));
+            }
+
+            return new DeviceDriverModule(dm);
+        }
+
+        private class DeviceDriverModule : IDeviceDriver
+        {
+            private DeviceModule m_dm;
+
+            public float[] GetDatas(string name)
+            {
+                IntPtr ptr_input = m_dm.getInputFunc(name);
+                InputData inputData = (InputData)Marshal.PtrToStructure(ptr_input, typeof(InputData));
+                if (inputData.channel > 0)
+                {
+                    float[] datas = new float[inputData.channel];
+                    Marshal.Copy(inputData.datas, datas, 0, inputData.channel);
+                    return datas;
+                }
+                return null;
+            }
+
+            public string deviceName
+            {
+                get
+                {
+                    IntPtr ptrName = m_dm.deviceNameFunc();
+                    if (ptrName != IntPtr.Zero)
+                        return Marshal.PtrToStringAnsi(ptrName);
+                    return "";
+                }
+            }
+
+            public int inputSize => m_dm.inputSizeFunc();
+
+            public DeviceDriverModule(DeviceModule _dm)
+            {
+                m_dm = _dm;
+            }
+
+            public void Dispose()
+            {
+                if (m_dm.Valid)
+                {
+                    m_dm.releaseFunc();
+                    DeviceDriverGlobal.FreeLibrary(m_dm.hModule);
+                    m_dm.hModule = 0;
+                }
+            }
+
+            public float[] GetInput(int index)
+            {
+                IntPtr ptr_input = m_dm.getIndexInputFunc(index);
+                InputData inputData = (InputData)Marshal.PtrToStructure(ptr_input, typeof(InputData));
+                if (inputData.channel > 0)
+                {
+                    float[] datas = new float[inputData.channel];
+                    Marshal.Copy(inputData.datas, datas, 0, inputData.channel);
+                    return datas;
+                }
+                return null;
+            }
+
+            public string GetInputName(int index)
+            {
+                IntPtr inptr = m_dm.getIndexInputNameFunc(index);
+                if (inptr != IntPtr.Zero)
+                {
+                    string name = Marshal.PtrToStringAnsi(inptr);
+                    return name;
+                }
+                return "";
+            }
+
+            public int Init(string opt)
+            {
+                if (m_dm.Valid)
+                {
+                    IntPtr opt_c = Marshal.StringToHGlobalAnsi(opt);
+                    int result = m_dm.initFunc(opt_c);
+                    Marshal.FreeHGlobal(opt_c);
+                    return result;
+                }
+                return -1;
+            }
+
+            public void TryUpdate(float deltaTime)
+            {
+                if (m_dm.updateFunc != null)
+                    m_dm.updateFunc(deltaTime);
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MultiplyChannel.VirtualInput
+{
+    public interface IInputAnalyser
+    {
+        void Update(float deltaTime);
+    }
+}

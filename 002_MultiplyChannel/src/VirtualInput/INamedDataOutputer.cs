@@ -1,0 +1,7 @@
+namespace MultiplyChannel.VirtualInput
+{
+    public interface INamedDataOutputer<T>
+    {
+        T[] GetDatas(string name);
+    }
+}
