@@ -5,8 +5,8 @@ namespace MultiplyChannel
 {
     public enum ClientState
     {
-        NoConnected = 0,
-        TryConnecting,
+        NotConnected = 0,
+        Trying_To_Connect,
         Connected,
         Error
     }
