@@ -34,7 +34,6 @@ namespace DataSyncServer
                     Console.WriteLine($"{client}: ServerDisconnect");
                 }
             }
-            s_socket.Close();
             return 0;
         }
 

@@ -49,10 +49,6 @@ namespace UnityEngine
 
     public struct Vector4
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
     }
 
     public struct Quaternion
