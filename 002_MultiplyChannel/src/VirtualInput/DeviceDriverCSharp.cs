@@ -16,21 +16,21 @@ namespace MultiplyChannel.VirtualInput
         DeviceModule m_dm;
 
         [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
-        private static extern int LoadLibrary([MarshalAs(UnmanagedType.LPStr)] string szLibName);// 动态链接库路径名
+        private static extern IntPtr LoadLibrary([MarshalAs(UnmanagedType.LPStr)] string szLibName);// 动态链接库路径名
 
         [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
-        private static extern IntPtr GetProcAddress(int hModule, // 已加载的模块句柄
+        private static extern IntPtr GetProcAddress(IntPtr hModule, // 已加载的模块句柄
                                                     [MarshalAs(UnmanagedType.LPStr)] string szFuncName);// 函数名称
 
         [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
-        private static extern bool FreeLibrary(int hModule);
+        private static extern bool FreeLibrary(IntPtr hModule);
 
         public static DeviceDriverCSharp CreateDeviceDriverFromFile(string path, string opt)
         {
             if (path != null && path.Length > 0)
             {
                 DeviceModule dm = load_module(path);
-                if (dm.hModule != 0)
+                if (dm.hModule != IntPtr.Zero)
                 {
                     IntPtr opt_c = Marshal.StringToHGlobalAnsi(opt);
                     int result = dm.initFunc(opt_c);
@@ -39,6 +39,7 @@ namespace MultiplyChannel.VirtualInput
                     {
                         return new DeviceDriverCSharp(dm);
                     }
+                    FreeLibrary(dm.hModule);
                 }
             }
             return null;
@@ -101,7 +102,7 @@ namespace MultiplyChannel.VirtualInput
             {
                 m_dm.releaseFunc();
                 DeviceDriverCSharp.FreeLibrary(m_dm.hModule);
-                m_dm.hModule = 0;
+                m_dm.hModule = IntPtr.Zero;
             }
         }
 
@@ -112,9 +113,9 @@ namespace MultiplyChannel.VirtualInput
 
         private static DeviceModule load_module(string _szLibName)
         {
-            int hModule = LoadLibrary(_szLibName);
+            IntPtr hModule = LoadLibrary(_szLibName);
             DeviceModule dm = new DeviceModule();
-            if (hModule != 0)
+            if (hModule != IntPtr.Zero)
             {
                 IntPtr pFunc = IntPtr.Zero;
                 dm.hModule = hModule;

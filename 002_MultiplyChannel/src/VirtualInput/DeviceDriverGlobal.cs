@@ -6,14 +6,14 @@ namespace MultiplyChannel.VirtualInput
     public class DeviceDriverGlobal
     {
         [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
-        private static extern int LoadLibrary([MarshalAs(UnmanagedType.LPStr)] string szLibName);// 动态链接库路径名
+        private static extern IntPtr LoadLibrary([MarshalAs(UnmanagedType.LPStr)] string szLibName);// 动态链接库路径名
 
         [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
-        private static extern IntPtr GetProcAddress(int hModule, // 已加载的模块句柄
+        private static extern IntPtr GetProcAddress(IntPtr hModule, // 已加载的模块句柄
                                             [MarshalAs(UnmanagedType.LPStr)] string szFuncName);// 函数名称
 
         [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
-        private static extern bool FreeLibrary(int hModule);
+        private static extern bool FreeLibrary(IntPtr hModule);
 
         public const string DD_BUTTONINPUTNAME = "button";
         public const string DD_JOYSTICKINPUTNAME = "stick";
@@ -27,9 +27,9 @@ namespace MultiplyChannel.VirtualInput
 
         public static IDeviceDriver CreateDriverFromFile(string path)
         {
-            int hModule = LoadLibrary(path);
+            IntPtr hModule = LoadLibrary(path);
             DeviceModule dm = new DeviceModule();
-            if (hModule != 0)
+            if (hModule != IntPtr.Zero)
             {
                 IntPtr pFunc = IntPtr.Zero;
                 dm.hModule = hModule;
@@ -96,7 +96,7 @@ namespace MultiplyChannel.VirtualInput
                 {
                     m_dm.releaseFunc();
                     DeviceDriverGlobal.FreeLibrary(m_dm.hModule);
-                    m_dm.hModule = 0;
+                    m_dm.hModule = IntPtr.Zero;
                 }
             }
 

@@ -17,7 +17,7 @@ namespace MultiplyChannel.VirtualInput
         public delegate IntPtr GetIndexInputFunc(int index);
         public delegate IntPtr GetIndexInputName(int index);
 
-        public int hModule;
+        public IntPtr hModule;
         public InitFunc initFunc;
         public ReleaseFunc releaseFunc;
         public UpdateFunc updateFunc;
@@ -27,6 +27,6 @@ namespace MultiplyChannel.VirtualInput
         public GetIndexInputFunc getIndexInputFunc;
         public GetIndexInputName getIndexInputNameFunc;
 
-        public bool Valid => hModule != 0;
+        public bool Valid => hModule != IntPtr.Zero;
     }
 }
