@@ -12,7 +12,7 @@ namespace MultiplyChannel.VirtualInput
 
         private INamedDataOutputer<float> m_dataOuter;
         private float[] m_dataBuf;
-        private ButtonGroup.State[] m_states;
+        private State[] m_states;
 
         public ButtonGroup(INamedDataOutputer<float> _dataOuter)
         {
@@ -27,32 +27,32 @@ namespace MultiplyChannel.VirtualInput
                 if (m_dataBuf == null)
                 {
                     m_dataBuf = new float[v.Length];
-                    m_states = new ButtonGroup.State[v.Length];
+                    m_states = new State[v.Length];
                 }
                 else if (v.Length > m_dataBuf.Length)
                 {
                     float[] newDataBuf = new float[v.Length];
-                    ButtonGroup.State[] newStates = new ButtonGroup.State[v.Length];
-                    System.Array.Copy(m_dataBuf, newDataBuf, (long)m_dataBuf.Length);
-                    System.Array.Copy(m_states, newStates, (long)m_states.Length);
+                    State[] newStates = new State[v.Length];
+                    System.Array.Copy(m_dataBuf, newDataBuf, m_dataBuf.Length);
+                    System.Array.Copy(m_states, newStates, m_states.Length);
                     m_dataBuf = newDataBuf;
                     m_states = newStates;
                 }
                 for (int i = 0; i < v.Length; i++)
                 {
-                    this.m_states[i] = (ButtonGroup.State)(ButtonGroup.bool2int(this.m_dataBuf[i] != 0f) << 1 | ButtonGroup.bool2int(v[i] != 0f));
-                    this.m_dataBuf[i] = v[i];
+                    m_states[i] = (State)(bool2int(m_dataBuf[i] != 0f) << 1 | bool2int(v[i] != 0f));
+                    m_dataBuf[i] = v[i];
                 }
             }
         }
 
-        public ButtonGroup.State ButtonState(int id)
+        public State ButtonState(int id)
         {
-            if (this.m_states != null && id < this.m_states.Length)
+            if (m_states != null && id < m_states.Length)
             {
-                return this.m_states[id];
+                return m_states[id];
             }
-            return ButtonGroup.State.Idle;
+            return State.Idle;
         }
 
         private static int bool2int(bool b)
