@@ -15,14 +15,14 @@ namespace MultiplyChannel.VirtualInput
 
         DeviceModule m_dm;
 
-        [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        [DllImport("kernel32.dll", CharSet = CharSet.Ansi)]
         private static extern IntPtr LoadLibrary([MarshalAs(UnmanagedType.LPStr)] string szLibName);// 动态链接库路径名
 
-        [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        [DllImport("kernel32.dll", CharSet = CharSet.Ansi)]
         private static extern IntPtr GetProcAddress(IntPtr hModule, // 已加载的模块句柄
                                                     [MarshalAs(UnmanagedType.LPStr)] string szFuncName);// 函数名称
 
-        [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        [DllImport("kernel32.dll", CharSet = CharSet.Ansi)]
         private static extern bool FreeLibrary(IntPtr hModule);
 
         public static DeviceDriverCSharp CreateDeviceDriverFromFile(string path, string opt)
@@ -84,8 +84,7 @@ namespace MultiplyChannel.VirtualInput
             IntPtr inptr = m_dm.getIndexInputNameFunc(index);
             if (inptr != IntPtr.Zero)
             {
-                string name = Marshal.PtrToStringAnsi(inptr);
-                return name;
+                return Marshal.PtrToStringAnsi(inptr);
             }
             return null;
         }
@@ -101,7 +100,7 @@ namespace MultiplyChannel.VirtualInput
             if (m_dm.Valid)
             {
                 m_dm.releaseFunc();
-                DeviceDriverCSharp.FreeLibrary(m_dm.hModule);
+                FreeLibrary(m_dm.hModule);
                 m_dm.hModule = IntPtr.Zero;
             }
         }

@@ -5,14 +5,14 @@ namespace MultiplyChannel.VirtualInput
 {
     public class DeviceDriverGlobal
     {
-        [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        [DllImport("kernel32.dll", CharSet = CharSet.Ansi)]
         private static extern IntPtr LoadLibrary([MarshalAs(UnmanagedType.LPStr)] string szLibName);// 动态链接库路径名
 
-        [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        [DllImport("kernel32.dll", CharSet = CharSet.Ansi)]
         private static extern IntPtr GetProcAddress(IntPtr hModule, // 已加载的模块句柄
                                             [MarshalAs(UnmanagedType.LPStr)] string szFuncName);// 函数名称
 
-        [DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        [DllImport("kernel32.dll", CharSet = CharSet.Ansi)]
         private static extern bool FreeLibrary(IntPtr hModule);
 
         public const string DD_BUTTONINPUTNAME = "button";
@@ -95,7 +95,7 @@ namespace MultiplyChannel.VirtualInput
                 if (m_dm.Valid)
                 {
                     m_dm.releaseFunc();
-                    DeviceDriverGlobal.FreeLibrary(m_dm.hModule);
+                    FreeLibrary(m_dm.hModule);
                     m_dm.hModule = IntPtr.Zero;
                 }
             }
@@ -118,8 +118,7 @@ namespace MultiplyChannel.VirtualInput
                 IntPtr inptr = m_dm.getIndexInputNameFunc(index);
                 if (inptr != IntPtr.Zero)
                 {
-                    string name = Marshal.PtrToStringAnsi(inptr);
-                    return name;
+                    return Marshal.PtrToStringAnsi(inptr);
                 }
                 return "";
             }
