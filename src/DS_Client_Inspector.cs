@@ -33,7 +33,7 @@ namespace MultiplyChannel
 
 		private void OnEnable()
 		{
-			m_dsc = (DS_Client)base.target;
+			m_dsc = (DS_Client)target;
 		}
 
 		public override void OnInspectorGUI()
